@@ -1,0 +1,22 @@
+using System;
+using Plugin.LogEventSinks;
+using Serilog;
+using Serilog.Configuration;
+using Serilog.Events;
+
+namespace Plugin.Extensions
+{
+    public static class LoggerSinkConfigurationExtensions
+    {
+        /// <summary>
+        /// A null format provider renders messages with the current culture.
+        /// </summary>
+        public static LoggerConfiguration IikoSink(this LoggerSinkConfiguration loggerConfiguration,
+            IFormatProvider formatProvider = null)
+        {
+            // The sink accepts every level, so filtering depends only on the logger's own minimum
+            // level.
+            return loggerConfiguration.Sink(new IikoSink(formatProvider), LogEventLevel.Verbose);
+        }
+    }
+}
